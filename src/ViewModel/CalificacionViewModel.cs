@@ -87,7 +87,7 @@ namespace PridaRex.ViewModel
         {
             CalificacionModel model = new CalificacionModel();
 
-            var result = await model.PostAsync(calificacionPendiente.IdRutaCliente, calificacion);
+            var result = await model.PostAsync(calificacionPendiente.IdRutaCliente, calificacion, comentarios);
 
             if (result.Error)
             {

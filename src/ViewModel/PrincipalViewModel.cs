@@ -69,7 +69,7 @@ namespace PridaRex.ViewModel
         public async Task IniciarViaje()
         {
             // Opens the trip page with 0 as its argument.
-            ViajePage page = new ViajePage(0);
+            ParadaPage page = new ParadaPage(0);
             // Not awaited, so the command finishes before the navigation does.
             Navigation.PushAsync(page);
         }

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.Xaml;
 using Plugin.Settings.Abstractions;
-using Microsoft.AppCenter.Crashes;
 using GalaSoft.MvvmLight;
 using PridaRex.Entities;
 

@@ -14,7 +14,7 @@ namespace PridaRex.Views
 		public ServicioCorporativoPage (long idServicioCorporativoTransporte)
 		{
 			// Hidden because MainLabelNavigation draws its own header.
-			NavigationPage.SetHasNavigationBar(this, false);
+			Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 			InitializeComponent ();
 			_vm = new ServicioCorporativoViewModel(Navigation, idServicioCorporativoTransporte);
 			BindingContext = _vm;
