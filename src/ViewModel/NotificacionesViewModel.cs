@@ -88,7 +88,7 @@ namespace PridaRex.ViewModel
                 RootObject<List<Notificaciones>> result = await model.GetListAsync(Pagina, 10);
                 // An empty page sets Notificacion to true, which the view can use to show an empty
                 // state; Pagina stays where it is.
-                if (result.Result.Count == 0)
+                if (result.Result?.Count == 0)
                 {
                     Notificacion = true;
                     IsLoading = false;

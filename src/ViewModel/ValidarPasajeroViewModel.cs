@@ -229,7 +229,7 @@ namespace PridaRex.ViewModel
 
             Settings.AddPasajeroSubeBaja(aGuardar);
 
-            await Navigation.PopAsync();
+            await Navigation.PopModalAsync();
             IsLoading = false;
         });
     }

@@ -61,8 +61,9 @@ namespace Phone
                     }
                 case "toggle":
                     {
-                        var sw = Inside(Row(arg).Cell).OfType<Switch>().FirstOrDefault();
-                        if (sw == null) return "no switch in row " + arg;
+                        var sw = int.TryParse(arg, out _) ? Inside(Row(arg).Cell).OfType<Switch>().FirstOrDefault()
+                                                          : All(page).OfType<Switch>().FirstOrDefault(x => x.StyleId == arg);
+                        if (sw == null) return "no switch " + arg;
                         sw.IsToggled = !sw.IsToggled;
                         return null;
                     }
@@ -115,7 +116,7 @@ namespace Phone
         {
             foreach (var e in All(page))
             {
-                if (e is Button b && (b.Text == text || b.StyleId == text) && b.IsEnabled)
+                if (e is Button b && (Legible(b.Text) == text || b.StyleId == text) && b.IsEnabled)
                 {
                     ((IButtonController)b).SendClicked();
                     return null;
@@ -132,6 +133,12 @@ namespace Phone
             }
             return "nothing to tap: " + text;
         }
+
+        static readonly Dictionary<string, string> Iconos = typeof(PridaRex.Views.Shared.Icon).GetFields()
+            .GroupBy(f => (string)f.GetValue(null)).ToDictionary(g => g.Key, g => g.First().Name);
+
+        /// <summary>A text as a person reads it: an icon glyph is named after its Icon constant.</summary>
+        static string Legible(string text) => text != null && Iconos.TryGetValue(text, out var name) ? name : text;
 
         (ListView List, int Group, int Index, Cell Cell) Row(string n) =>
             int.TryParse(n, out var i) && i >= 1 && i <= _rows.Count ? _rows[i - 1] : default;
@@ -181,10 +188,10 @@ namespace Phone
             switch (e)
             {
                 case Button b:
-                    sb.AppendLine($"{indent}[button] {(string.IsNullOrEmpty(b.Text) ? b.StyleId ?? "" : b.Text)}{(b.IsEnabled ? "" : " (disabled)")}");
+                    sb.AppendLine($"{indent}[button] {(string.IsNullOrEmpty(b.Text) ? b.StyleId ?? "" : Legible(b.Text))}{(b.IsEnabled ? "" : " (disabled)")}");
                     return;
                 case Label l when !string.IsNullOrWhiteSpace(l.Text ?? l.FormattedText?.ToString()):
-                    sb.AppendLine($"{indent}{l.Text ?? l.FormattedText.ToString()}");
+                    sb.AppendLine($"{indent}{Legible(l.Text) ?? l.FormattedText.ToString()}");
                     return;
                 case SearchBar s:
                     sb.AppendLine($"{indent}[search {s.StyleId ?? s.Placeholder}] {s.Text}");
@@ -197,7 +204,7 @@ namespace Phone
                     sb.AppendLine($"{indent}[date {d.StyleId}] {d.Date:yyyy-MM-dd}");
                     return;
                 case Switch sw:
-                    sb.AppendLine($"{indent}[switch] {(sw.IsToggled ? "on" : "off")}");
+                    sb.AppendLine($"{indent}[switch{(IsInList(sw) ? "" : " " + sw.StyleId)}] {(sw.IsToggled ? "on" : "off")}");
                     return;
                 case CheckBox cb:
                     sb.AppendLine($"{indent}[check] {(cb.IsChecked ? "on" : "off")}");
@@ -208,7 +215,7 @@ namespace Phone
                 case ActivityIndicator _:
                     return;
                 case GoogleMap map:
-                    sb.AppendLine($"{indent}[map] {map.Pins.Count} pins, {map.Polylines.Count} lines" + (map.LastCameraUpdate != null ? $", camera {map.LastCameraUpdate}" : ""));
+                    sb.AppendLine($"{indent}[map] {map.Pins.Count} pins, {map.Polylines.Count} lines" + (map.LastCameraUpdate is Xamarin.Forms.GoogleMaps.CameraUpdate c ? $", camera at ({c.Position.Latitude:0.######}, {c.Position.Longitude:0.######}) zoom {c.Zoom}" : ""));
                     foreach (var pin in map.Pins) sb.AppendLine($"{indent}  pin {pin.Label} ({pin.Position.Latitude:0.######}, {pin.Position.Longitude:0.######})");
                     foreach (var line in map.Polylines) sb.AppendLine($"{indent}  line of {line.Positions.Count} points");
                     return;

@@ -59,8 +59,11 @@ namespace Phone
             return done.Task;
         }
 
-        bool Busy => _queue.Count > 0 || Volatile.Read(ref _operations) > 0 || Volatile.Read(ref _http) > 0
-                     || Environment.TickCount64 - Volatile.Read(ref _lastWork) < 150;
+        /// <summary>True while the app waits on the person (an alert open): work it awaits then counts as idle.</summary>
+        public Func<bool> Waiting { get; set; } = () => false;
+
+        bool Busy => _queue.Count > 0 || Environment.TickCount64 - Volatile.Read(ref _lastWork) < 150
+                     || ((Volatile.Read(ref _operations) > 0 || Volatile.Read(ref _http) > 0) && !Waiting());
 
         /// <summary>Waits until nothing runs, nothing is queued and no request is out (or the timeout passes).</summary>
         public bool WaitIdle(int timeoutMs = 20000)
@@ -94,7 +97,7 @@ namespace Phone
             size switch { NamedSize.Micro => 10, NamedSize.Small => 12, NamedSize.Large => 22, NamedSize.Title => 24, _ => 14 };
         public Color GetNamedColor(string name) => Color.Default;
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => new System.Net.Http.HttpClient().GetStreamAsync(uri);
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the phone stand-in");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
         public void OpenUriAction(Uri uri) => Telefono.Current.Opened.Add(uri.ToString());
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
@@ -104,6 +107,20 @@ namespace Phone
         public void QuitApplication() { }
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+    }
+
+    /// <summary>The app's private storage (image cache), in a folder of the machine's temp directory.</summary>
+    class AppStorage : IIsolatedStorageFile
+    {
+        static readonly string Root = Path.Combine(Path.GetTempPath(), "phone-stand-in-store");
+        static string Full(string path) => Path.Combine(Root, path);
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     class LoopTicker : Ticker
@@ -154,6 +171,7 @@ namespace Phone
         {
             var phone = Current = new Telefono();
             DiagnosticListener.AllListeners.Subscribe(new HttpWatcher(phone.Loop));
+            phone.Loop.Waiting = () => phone.Alerts.Count > 0;
             phone.Loop.Start();
             phone.Loop.Invoke(() =>
             {
