@@ -64,7 +64,7 @@ namespace PridaRex.Views
                     // Splits the suggestion into its first comma part and the rest; e.g. "Av.
                     // Juárez 10, Centro, CDMX" gives Description "Av. Juárez 10" and Reference
                     // "Centro, CDMX".
-                    string[] partes = lugar.Description.Split(',');
+                    string[] partes = Array.ConvertAll(lugar.Description.Split(','), p => p.Trim());
                     
                     if (partes.Length > 0)
                     {

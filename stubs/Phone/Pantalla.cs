@@ -53,7 +53,7 @@ namespace Phone
                         var i = arg.IndexOf(' ');
                         var name = i < 0 ? arg : arg.Substring(0, i);
                         var text = i < 0 ? "" : arg.Substring(i + 1);
-                        var view = All(page).FirstOrDefault(e => (e is InputView || e is DatePicker) && (e.StyleId == name || (e as InputView)?.Placeholder == name || (e as InputView)?.Placeholder?.Replace(" ", "") == name));
+                        var view = All(page).FirstOrDefault(e => (e is InputView || e is DatePicker) && (e.StyleId == name || e.GetType().Name == name || (e as InputView)?.Placeholder == name || (e as InputView)?.Placeholder?.Replace(" ", "") == name));
                         if (view is DatePicker date) date.Date = DateTime.Parse(text, CultureInfo.InvariantCulture);
                         else if (view is InputView input) input.Text = text;
                         else return "no entry " + name;
@@ -112,9 +112,10 @@ namespace Phone
             }
         }
 
+        /// <summary>Taps the first button, tappable label or view of that text or name: outside lists first, then in the rows.</summary>
         string Tap(Page page, string text)
         {
-            foreach (var e in All(page))
+            foreach (var e in All(page).Concat(_rows.SelectMany(r => Inside(r.Cell))))
             {
                 if (e is Button b && (Legible(b.Text) == text || b.StyleId == text) && b.IsEnabled)
                 {
@@ -198,7 +199,7 @@ namespace Phone
                     return;
                 case InputView i:
                     var placeholder = (i as Entry)?.Placeholder ?? (i as Editor)?.Placeholder;
-                    sb.AppendLine($"{indent}[entry {i.StyleId ?? placeholder}] {((i as Entry)?.IsPassword == true && !string.IsNullOrEmpty(i.Text) ? new string('*', i.Text.Length) : i.Text)}");
+                    sb.AppendLine($"{indent}[entry {i.StyleId ?? placeholder ?? i.GetType().Name}] {((i as Entry)?.IsPassword == true && !string.IsNullOrEmpty(i.Text) ? new string('*', i.Text.Length) : i.Text)}");
                     return;
                 case DatePicker d:
                     sb.AppendLine($"{indent}[date {d.StyleId}] {d.Date:yyyy-MM-dd}");

@@ -35,13 +35,7 @@ namespace PridaRex.Tests
             Url = $"http://127.0.0.1:{port}/";
             var dir = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "PridaRex.slnx"))) dir = Path.GetDirectoryName(dir);
-            var info = new ProcessStartInfo("dotnet", $"\"{Path.Combine(dir, "stubs/Api/bin/Debug/net10.0/Api.dll")}\" --urls http://127.0.0.1:{port}")
-            { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-            _process = Process.Start(info);
-            _process.OutputDataReceived += (s, e) => { };
-            _process.ErrorDataReceived += (s, e) => { };
-            _process.BeginOutputReadLine();
-            _process.BeginErrorReadLine();
+            _process = Process.Start("dotnet", $"\"{Path.Combine(dir, "stubs/Api/bin/Debug/net10.0/Api.dll")}\" --urls http://127.0.0.1:{port} --Logging:LogLevel:Default=Warning");
             using var http = new HttpClient();
             for (int i = 0; i < 200; i++)
             {
