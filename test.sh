@@ -6,8 +6,14 @@ set -euo pipefail
 cd "$(dirname "$0")"
 npm ci --no-audit --no-fund --loglevel=error
 data=$(mktemp -d)
-npx azurite-blob --blobHost 127.0.0.1 --blobPort 10000 --location "$data" --silent --skipApiVersionCheck &
+node_modules/.bin/azurite-blob --blobHost 127.0.0.1 --blobPort 10000 --location "$data" --silent --skipApiVersionCheck &
 azurite=$!
-trap 'kill $azurite 2>/dev/null || true; rm -rf "$data"' EXIT
+trap 'kill $azurite 2>/dev/null; wait $azurite 2>/dev/null; rm -rf "$data"; true' EXIT
 dotnet build PridaRex.slnx -v q -nologo
-dotnet test tests/PridaRex.Tests --no-build -nologo -v q --logger "console;verbosity=normal"
+log=$(mktemp)
+status=0
+dotnet test tests/PridaRex.Tests --no-build -nologo -v q --logger "console;verbosity=normal" 2>&1 | tee "$log" || status=$?
+passed=$(grep -oP '^\s+Passed:\s+\K\d+' "$log" || echo 0)
+failed=$(grep -oP '^\s+Failed:\s+\K\d+' "$log" || echo 0)
+echo "$passed passed, $failed failed"
+exit $status

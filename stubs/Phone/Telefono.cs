@@ -151,7 +151,8 @@ namespace Phone
         public void OnNext(KeyValuePair<string, object> e)
         {
             if (e.Key == "System.Net.Http.Request") _loop.HttpStarted();
-            else if (e.Key == "System.Net.Http.Response") _loop.HttpEnded();
+            // The answer is read and handed to the main thread after this event: count it a little longer.
+            else if (e.Key == "System.Net.Http.Response") Task.Delay(250).ContinueWith(_ => _loop.HttpEnded());
         }
         public void OnCompleted() { }
         public void OnError(Exception error) { }
@@ -170,6 +171,7 @@ namespace Phone
         public static Telefono Start(Func<Application> createApp)
         {
             var phone = Current = new Telefono();
+            ThreadPool.SetMinThreads(8, 8);
             DiagnosticListener.AllListeners.Subscribe(new HttpWatcher(phone.Loop));
             phone.Loop.Waiting = () => phone.Alerts.Count > 0;
             phone.Loop.Start();
