@@ -237,13 +237,14 @@ app.MapGet("api/PasajerosApi", (HttpContext c) => Api(c, d =>
     int I(long idPunto) => r.Paradas.FindIndex(p => p.IdRutaDiaPunto == idPunto);
     var actual = I(L(c, "idRutaDiaPuntoActual"));
     if (actual < 0) return Err("La parada no pertenece a la ruta.", "The stop does not belong to the route.");
-    var lista = new List<(int Orden, Pasajero P)>();
+    var lista = new List<Pasajero>();
     foreach (var p in r.Pasajeros.Where(x => !x.Bajo))
     {
         var (punto, sube) = I(p.Baja) <= actual ? (p.Baja, false) : !p.Subio && I(p.Sube) <= actual ? (p.Sube, true) : (0L, false);
-        if (punto != 0) lista.Add((I(punto), new Pasajero(p.IdRutaCliente, punto, r.Paradas[I(punto)].Nombre, p.Nombre, sube)));
+        if (punto != 0) lista.Add(new Pasajero(p.IdRutaCliente, punto, r.Paradas[I(punto)].Nombre, p.Nombre, sube));
     }
-    return Ok(lista.OrderBy(x => x.Orden).ThenBy(x => x.P.Nombre).Select(x => x.P).ToList());
+    // In the order the passengers were booked, not by stop: the app groups them.
+    return Ok(lista);
 }));
 
 app.MapPost("api/ViajeConductorApi", async (HttpContext c) =>

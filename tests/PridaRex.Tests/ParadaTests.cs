@@ -72,7 +72,8 @@ namespace PridaRex.Tests
         [Fact]
         public void LosPasajerosNoValidadosSeAgrupanPorSuParada()
         {
-            // Two stops left without validating anyone: the API answers passengers of three stops.
+            // Two stops left without validating anyone: the API answers passengers of three stops,
+            // in booking order (stops 1011, 1013, 1012, 1013, 1013), and the app groups them by stop.
             IniciarRuta(Paradas[0].Gps);
             Hacer("slide", Paradas[1].Gps, "slide");
             var pantalla = Hacer("tap FAUserPlus");
