@@ -8,7 +8,9 @@ npm ci --no-audit --no-fund --loglevel=error
 data=$(mktemp -d)
 node_modules/.bin/azurite-blob --blobHost 127.0.0.1 --blobPort 10000 --location "$data" --silent --skipApiVersionCheck &
 azurite=$!
-trap 'kill $azurite 2>/dev/null; wait $azurite 2>/dev/null; rm -rf "$data"; true' EXIT
+# azurite says it has closed but may keep running: give it five seconds, then end it.
+stop() { set +e; kill $azurite 2>/dev/null; for _ in $(seq 50); do kill -0 $azurite 2>/dev/null || break; sleep 0.1; done; kill -9 $azurite 2>/dev/null; rm -rf "$data"; true; }
+trap stop EXIT
 dotnet build PridaRex.slnx -v q -nologo
 log=$(mktemp)
 status=0
