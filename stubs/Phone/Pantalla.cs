@@ -37,6 +37,16 @@ namespace Phone
         string Do(string command, string arg)
         {
             Page page = _phone.Shown;
+            // An open alert covers the screen: it is answered first, and back cancels it.
+            var alert = _phone.Alerts.FirstOrDefault();
+            if (alert != null && command == "back")
+            {
+                _phone.Alerts.RemoveAt(0);
+                if (alert is AlertArguments al) al.SetResult(false); else ((ActionSheetArguments)alert).SetResult(((ActionSheetArguments)alert).Cancel);
+                return null;
+            }
+            if (alert != null && new[] { "tap", "row", "type", "toggle", "rate", "slide" }.Contains(command))
+                return "answer the alert first";
             switch (command)
             {
                 case "screen": return null;
@@ -85,7 +95,6 @@ namespace Phone
                     }
                 case "answer":
                     {
-                        var alert = _phone.Alerts.FirstOrDefault();
                         if (alert == null) return "no alert";
                         _phone.Alerts.RemoveAt(0);
                         if (alert is AlertArguments al) al.SetResult(arg == al.Accept);
