@@ -37,7 +37,8 @@ namespace PridaRex
                 }
             });
 
-            MostrarPaginaPrincipal();
+            // A registered driver starts on the login page, which signs a confirmed driver in again.
+            MainPage = Settings.Registrado ? new LoginPage() : (Page)new SignUpPage();
         }
 
         /// <summary>

@@ -189,7 +189,8 @@ namespace Phone
                 app.SendStart();
                 phone.Refresh();
             }).Wait();
-            phone.Loop.WaitIdle();
+            // The first page may move the app on (a sign-in at start): wait until the page shown settles.
+            phone.Run(() => { });
             return phone;
         }
 

@@ -99,6 +99,19 @@ namespace PridaRex.Tests
             return pantalla;
         }
 
+        /// <summary>Starts the app again over the same settings file, as the phone does once the app was closed.</summary>
+        protected string Reiniciar()
+        {
+            Telefono.Run(() =>
+            {
+                MessagingCenter.Unsubscribe<App>(Application.Current, "StartLocation");
+                MessagingCenter.Unsubscribe<App>(Application.Current, "StopLocation");
+                Application.Current = new App();
+                Application.Current.SendStart();
+            });
+            return Hacer("screen");
+        }
+
         /// <summary>The type of the page on screen.</summary>
         protected Page Mostrada => Telefono.Shown;
 

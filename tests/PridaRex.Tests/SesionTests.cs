@@ -20,6 +20,17 @@ namespace PridaRex.Tests
             Assert.Contains("Ruta Norte - Planta Vallejo", pantalla);
             Assert.False(string.IsNullOrEmpty(Settings.Token));
             Assert.True(Settings.Confirmado);
+
+            // A later start over the same settings signs the driver in again against a server that forgot the old token.
+            var token = Settings.Token;
+            using var otra = new ApiStandIn();
+            Settings.TokenUri = otra.Url + "Token";
+            Settings.ApiUri = otra.Url + "api/";
+            pantalla = Reiniciar();
+            Assert.IsType<RutasPage>(Mostrada);
+            Assert.Contains("Ruta Norte - Planta Vallejo", pantalla);
+            Assert.Empty(Telefono.Alerts);
+            Assert.NotEqual(token, Settings.Token);
         }
 
         [Fact]
@@ -93,6 +104,9 @@ namespace PridaRex.Tests
             // The server no longer takes the old token.
             Settings.Token = token;
             Assert.True(new PerfilModel().GetAsync().Result.Error);
+            Reiniciar();
+            Assert.IsType<LoginPage>(Mostrada);
+            Assert.Empty(Telefono.Alerts);
         }
 
         [Fact]
@@ -117,6 +131,15 @@ namespace PridaRex.Tests
             Assert.Contains("[ALERT] Error: Connection refused", pantalla);
             Assert.IsType<LoginPage>(Mostrada);
             Assert.False(Settings.Confirmado);
+
+            // A stored password changed elsewhere: the start-up sign-in fails and the login page stays.
+            Hacer("answer OK");
+            Settings.TokenUri = Api.Url + "Token";
+            IniciarSesion();
+            Settings.Password = "Cambiada1";
+            pantalla = Reiniciar();
+            Assert.Contains("[ALERT] Error: El {0} no es un usuario valido o su contraseña es incorrecta [OK]", pantalla);
+            Assert.IsType<LoginPage>(Mostrada);
         }
 
         [Fact]
