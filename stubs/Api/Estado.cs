@@ -1,6 +1,6 @@
 // Part of the stand-in for the app's web API server and the places search service: the data it
-// keeps in memory (read from seed.json at start) and the records it answers with, whose property
-// names are those of the app's src/Entities.
+// keeps in memory (read from seed.json or the state file at start) and the records it answers
+// with, whose property names are those of the app's src/Entities.
 using System.Text;
 
 namespace Api;
@@ -107,6 +107,15 @@ public class Seed
     public List<Servicio> Servicios { get; set; } = new();
     public List<NotificacionSeed> Notificaciones { get; set; } = new();
     public List<Lugar> Lugares { get; set; } = new();
+}
+
+/// <summary>What the state file holds: the day the server started, its data and what it recorded since.</summary>
+public class Estado
+{
+    public DateTime Hoy { get; set; }
+    public Seed Datos { get; set; }
+    public List<Calificacion> Calificaciones { get; set; } = new();
+    public List<PasajeroSubeBaja> SubeBaja { get; set; } = new();
 }
 
 // What the app sends and reads (src/Entities).

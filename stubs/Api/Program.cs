@@ -1,7 +1,8 @@
 // Stands in for the app's web API server (POST Token and the api/ controllers that src/Models call)
 // and for the places search service (maps/api/place/autocomplete/json and details/json), rebuilt
 // small: state in memory, seeded at start from seed.json beside the program (or --seed PATH), every
-// answer computed from that state and the request. Listens on http://127.0.0.1:5080 unless --urls,
+// answer computed from that state and the request. With --state PATH the state is kept in that file:
+// written after each change, and read at start instead of the seed when it was written the same day. Listens on http://127.0.0.1:5080 unless --urls,
 // ASPNETCORE_URLS or PRIDAREX_API_PORT say otherwise; it refuses any address that is not loopback.
 //
 // Rules of this stand-in:
@@ -9,6 +10,8 @@
 //   RecoverPasswordApi (the app sends them signed out) needs it, else 401.
 // - Route days are dated relative to the day the server starts (seed "Dia": days after it). A
 //   driver may have one started route day at a time. Finished route days stay in the route list.
+// - Route day 0, in every call that names a route day (idRutaDia), is the calling driver's started
+//   route day; with none started the answer is "No hay una ruta iniciada.".
 // - PasajerosApi at stop S: a passenger not yet reported leaving whose leaving stop is S or before
 //   it is listed under the leaving stop with Sube false; otherwise a passenger not yet reported
 //   boarding whose boarding stop is S or before it is listed under the boarding stop with Sube true.
@@ -40,15 +43,18 @@ var json = new JsonSerializerOptions
     NumberHandling = JsonNumberHandling.AllowReadingFromString,
     Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
     Converters = { new FechaLocal() },
+    IncludeFields = true,
 };
 var seedPath = builder.Configuration["seed"] ?? Path.Combine(AppContext.BaseDirectory, "seed.json");
-var datos = JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedPath), json);
+var hoy = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
+var estadoPath = builder.Configuration["state"];
+var estado = estadoPath != null && File.Exists(estadoPath) ? JsonSerializer.Deserialize<Estado>(File.ReadAllText(estadoPath), json) : null;
+if (estado?.Hoy != hoy)
+    estado = new Estado { Hoy = hoy, Datos = JsonSerializer.Deserialize<Seed>(File.ReadAllText(seedPath), json) };
+var (datos, calificaciones, subeBaja) = (estado.Datos, estado.Calificaciones, estado.SubeBaja);
 if (datos.RutasDia.Any(r => r.Paradas.Count < 2))
     throw new InvalidDataException("Every route day needs two stops or more.");
-var hoy = DateTime.SpecifyKind(DateTime.Today, DateTimeKind.Unspecified);
 var tokens = new Dictionary<string, (long Conductor, DateTime Expira)>();
-var calificaciones = new List<Calificacion>();
-var subeBaja = new List<PasajeroSubeBaja>();
 var candado = new object();
 
 var app = builder.Build();
@@ -72,6 +78,17 @@ async Task<T> Cuerpo<T>(HttpContext c)
     catch (JsonException) { return default; }
 }
 
+// Writes the state file, if there is one, after a call that may change the state (under the lock).
+RootObject Guardado(HttpContext c, RootObject r)
+{
+    if (estadoPath != null && !HttpMethods.IsGet(c.Request.Method))
+    {
+        File.WriteAllText(estadoPath + ".tmp", JsonSerializer.Serialize(estado, json));
+        File.Move(estadoPath + ".tmp", estadoPath, true);
+    }
+    return r;
+}
+
 // Runs f for the driver that the bearer token names, under the state lock; 401 without a valid token.
 IResult Api(HttpContext c, Func<Conductor, RootObject> f)
 {
@@ -80,13 +97,14 @@ IResult Api(HttpContext c, Func<Conductor, RootObject> f)
         var d = tokens.TryGetValue(TokenDe(c), out var s) && s.Expira > DateTime.UtcNow ? datos.Conductores.FirstOrDefault(x => x.Id == s.Conductor) : null;
         if (d == null)
             return J(Err("Sesión no válida, inicie sesión de nuevo.", "Invalid session, please sign in again."), 401);
-        return J(f(d));
+        return J(Guardado(c, f(d)));
     }
 }
-IResult Publico(Func<RootObject> f) { lock (candado) return J(f()); }
+IResult Publico(HttpContext c, Func<RootObject> f) { lock (candado) return J(Guardado(c, f())); }
 
-RutaDia Ruta(Conductor d, long id) => datos.RutasDia.FirstOrDefault(r => r.IdRutaDia == id && r.IdConductor == d.Id);
-RootObject SinRuta() => Err("La ruta no existe.", "The route does not exist.");
+// The driver's route day with that id; 0 names the driver's started one.
+RutaDia Ruta(Conductor d, long id) => datos.RutasDia.FirstOrDefault(r => r.IdConductor == d.Id && (id == 0 ? r.Estatus == Estatus.Iniciada : r.IdRutaDia == id));
+RootObject SinRuta(long id) => id == 0 ? Err("No hay una ruta iniciada.", "There is no started route.") : Err("La ruta no existe.", "The route does not exist.");
 string Hora(TimeSpan h) { var (hh, ampm) = Formato.Hora12(h); return $"{hh} {ampm}"; }
 RutaDiaCardPunto Punto(RutaDia r, Parada p) => new(p.IdRutaDiaPunto, p.Nombre, p.Direccion, p.Latitud, p.Longitud, p.Hora, Hora(p.Hora), p.Foto,
     r.Pasajeros.Count(x => x.Sube == p.IdRutaDiaPunto), r.Pasajeros.Count(x => x.Baja == p.IdRutaDiaPunto));
@@ -142,7 +160,7 @@ app.MapPost("api/LogOutApi", (HttpContext c) => Api(c, d => Ok(tokens.Remove(Tok
 app.MapPost("api/SignUpConductorApi", async (HttpContext c) =>
 {
     var u = await Cuerpo<SignUpUser>(c);
-    return Publico(() =>
+    return Publico(c, () =>
     {
         if (u == null || string.IsNullOrWhiteSpace(u.Correo) || string.IsNullOrWhiteSpace(u.Password) || string.IsNullOrWhiteSpace(u.Nombres))
             return Err("El nombre, el correo y la contraseña son obligatorios.", "The name, e-mail and password are required.");
@@ -158,7 +176,7 @@ app.MapPost("api/SignUpConductorApi", async (HttpContext c) =>
     });
 });
 
-app.MapPost("api/RecoverPasswordApi", (HttpContext c) => Publico(() =>
+app.MapPost("api/RecoverPasswordApi", (HttpContext c) => Publico(c, () =>
     datos.Conductores.Any(x => string.Equals(x.Correo, Q(c, "correo").Trim(), StringComparison.OrdinalIgnoreCase))
         ? Ok(true) : Err("No existe un conductor con ese correo.", "There is no driver with that e-mail.")));
 
@@ -196,7 +214,7 @@ app.MapPost("api/RutasConductorApi", (HttpContext c) => Api(c, d =>
 app.MapPut("api/RutaApi", (HttpContext c) => Api(c, d =>
 {
     var r = Ruta(d, L(c, "idRutaDia"));
-    if (r == null) return SinRuta();
+    if (r == null) return SinRuta(L(c, "idRutaDia"));
     if (L(c, "idEstatus") != 215) return Err("Estatus no válido.", "Invalid status.");
     if (r.Estatus == Estatus.Finalizada) return Err("La ruta ya finalizó.", "The route has already finished.");
     var otra = datos.RutasDia.FirstOrDefault(x => x.IdConductor == d.Id && x.Estatus == Estatus.Iniciada && x != r);
@@ -207,9 +225,8 @@ app.MapPut("api/RutaApi", (HttpContext c) => Api(c, d =>
 
 app.MapGet("api/ParadaConductorApi", (HttpContext c) => Api(c, d =>
 {
-    var id = L(c, "idRutaDia");
-    var r = id == 0 ? datos.RutasDia.FirstOrDefault(x => x.IdConductor == d.Id && x.Estatus == Estatus.Iniciada) : Ruta(d, id);
-    if (r == null) return id == 0 ? Err("No hay una ruta iniciada.", "There is no started route.") : SinRuta();
+    var r = Ruta(d, L(c, "idRutaDia"));
+    if (r == null) return SinRuta(L(c, "idRutaDia"));
     return r.Estatus switch
     {
         Estatus.Pendiente => Err("La ruta no ha sido iniciada.", "The route has not been started."),
@@ -233,7 +250,7 @@ app.MapPut("api/ParadaConductorApi", (HttpContext c) => Api(c, d =>
 app.MapGet("api/PasajerosApi", (HttpContext c) => Api(c, d =>
 {
     var r = Ruta(d, L(c, "idRutaDia"));
-    if (r == null) return SinRuta();
+    if (r == null) return SinRuta(L(c, "idRutaDia"));
     int I(long idPunto) => r.Paradas.FindIndex(p => p.IdRutaDiaPunto == idPunto);
     var actual = I(L(c, "idRutaDiaPuntoActual"));
     if (actual < 0) return Err("La parada no pertenece a la ruta.", "The stop does not belong to the route.");
@@ -268,7 +285,7 @@ app.MapPost("api/ViajeConductorApi", async (HttpContext c) =>
 app.MapGet("api/NecesidadesApi", (HttpContext c) => Api(c, d =>
 {
     var r = Ruta(d, L(c, "idRutaDia"));
-    if (r == null) return SinRuta();
+    if (r == null) return SinRuta(L(c, "idRutaDia"));
     if (string.IsNullOrWhiteSpace(Q(c, "idRutaDiaPunto")))
         return Ok(r.Necesidades ?? "Sin necesidades registradas.");
     var p = r.Paradas.FirstOrDefault(x => x.IdRutaDiaPunto == L(c, "idRutaDiaPunto"));

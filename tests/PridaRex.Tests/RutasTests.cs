@@ -100,10 +100,14 @@ namespace PridaRex.Tests
                 Assert.Equal(paradas[i].Item2, linea[i].Longitude, 5);
             }
 
-            // The trip page opens the driver's started route day (the API's answer to 0).
+            // The trip page opens the driver's started route day (route day 0 for the API), and its passengers.
             Iniciar(101);
             Assert.Contains("Metro Indios Verdes", Hacer("tap Iniciar viaje"));
             Assert.IsType<ParadaPage>(Mostrada);
+            pantalla = Hacer("tap FAUserPlus");
+            Assert.IsType<ValidarPasajerosPage>(Mostrada);
+            Assert.Contains("-- Metro Indios Verdes --\n1. Ana López Ramírez | Sube | [switch] off", pantalla);
+            Assert.Empty(Telefono.Alerts);
         }
 
         [Fact]
