@@ -1,9 +1,10 @@
 // Stands in for the app's web API server (POST Token and the api/ controllers that src/Models call)
 // and for the places search service (maps/api/place/autocomplete/json and details/json), rebuilt
 // small: state in memory, seeded at start from seed.json beside the program (or --seed PATH), every
-// answer computed from that state and the request. With --state PATH the state is kept in that file:
-// written after each change, and read at start instead of the seed when it was written the same day. Listens on http://127.0.0.1:5080 unless --urls,
-// ASPNETCORE_URLS or PRIDAREX_API_PORT say otherwise; it refuses any address that is not loopback.
+// answer computed from that state and the request. With --state PATH the state is kept in that
+// file: written after each change, and read at start instead of the seed when it was written the
+// same day. Listens on http://127.0.0.1:5080 unless --urls, ASPNETCORE_URLS or PRIDAREX_API_PORT
+// say otherwise; it refuses any address that is not loopback.
 //
 // Rules of this stand-in:
 // - A token comes from POST Token and names its driver; every api/ call but SignUpConductorApi and
@@ -102,9 +103,14 @@ IResult Api(HttpContext c, Func<Conductor, RootObject> f)
 }
 IResult Publico(HttpContext c, Func<RootObject> f) { lock (candado) return J(Guardado(c, f())); }
 
-// The driver's route day with that id; 0 names the driver's started one.
-RutaDia Ruta(Conductor d, long id) => datos.RutasDia.FirstOrDefault(r => r.IdConductor == d.Id && (id == 0 ? r.Estatus == Estatus.Iniciada : r.IdRutaDia == id));
-RootObject SinRuta(long id) => id == 0 ? Err("No hay una ruta iniciada.", "There is no started route.") : Err("La ruta no existe.", "The route does not exist.");
+// The driver's route day that the request's idRutaDia names; 0 names the driver's started one.
+RutaDia Ruta(Conductor d, HttpContext c)
+{
+    var id = L(c, "idRutaDia");
+    return datos.RutasDia.FirstOrDefault(r => r.IdConductor == d.Id && (id == 0 ? r.Estatus == Estatus.Iniciada : r.IdRutaDia == id));
+}
+RootObject SinRuta(HttpContext c) =>
+    L(c, "idRutaDia") == 0 ? Err("No hay una ruta iniciada.", "There is no started route.") : Err("La ruta no existe.", "The route does not exist.");
 string Hora(TimeSpan h) { var (hh, ampm) = Formato.Hora12(h); return $"{hh} {ampm}"; }
 RutaDiaCardPunto Punto(RutaDia r, Parada p) => new(p.IdRutaDiaPunto, p.Nombre, p.Direccion, p.Latitud, p.Longitud, p.Hora, Hora(p.Hora), p.Foto,
     r.Pasajeros.Count(x => x.Sube == p.IdRutaDiaPunto), r.Pasajeros.Count(x => x.Baja == p.IdRutaDiaPunto));
@@ -213,8 +219,8 @@ app.MapPost("api/RutasConductorApi", (HttpContext c) => Api(c, d =>
 
 app.MapPut("api/RutaApi", (HttpContext c) => Api(c, d =>
 {
-    var r = Ruta(d, L(c, "idRutaDia"));
-    if (r == null) return SinRuta(L(c, "idRutaDia"));
+    var r = Ruta(d, c);
+    if (r == null) return SinRuta(c);
     if (L(c, "idEstatus") != 215) return Err("Estatus no válido.", "Invalid status.");
     if (r.Estatus == Estatus.Finalizada) return Err("La ruta ya finalizó.", "The route has already finished.");
     var otra = datos.RutasDia.FirstOrDefault(x => x.IdConductor == d.Id && x.Estatus == Estatus.Iniciada && x != r);
@@ -225,8 +231,8 @@ app.MapPut("api/RutaApi", (HttpContext c) => Api(c, d =>
 
 app.MapGet("api/ParadaConductorApi", (HttpContext c) => Api(c, d =>
 {
-    var r = Ruta(d, L(c, "idRutaDia"));
-    if (r == null) return SinRuta(L(c, "idRutaDia"));
+    var r = Ruta(d, c);
+    if (r == null) return SinRuta(c);
     return r.Estatus switch
     {
         Estatus.Pendiente => Err("La ruta no ha sido iniciada.", "The route has not been started."),
@@ -249,8 +255,8 @@ app.MapPut("api/ParadaConductorApi", (HttpContext c) => Api(c, d =>
 
 app.MapGet("api/PasajerosApi", (HttpContext c) => Api(c, d =>
 {
-    var r = Ruta(d, L(c, "idRutaDia"));
-    if (r == null) return SinRuta(L(c, "idRutaDia"));
+    var r = Ruta(d, c);
+    if (r == null) return SinRuta(c);
     int I(long idPunto) => r.Paradas.FindIndex(p => p.IdRutaDiaPunto == idPunto);
     var actual = I(L(c, "idRutaDiaPuntoActual"));
     if (actual < 0) return Err("La parada no pertenece a la ruta.", "The stop does not belong to the route.");
@@ -284,8 +290,8 @@ app.MapPost("api/ViajeConductorApi", async (HttpContext c) =>
 
 app.MapGet("api/NecesidadesApi", (HttpContext c) => Api(c, d =>
 {
-    var r = Ruta(d, L(c, "idRutaDia"));
-    if (r == null) return SinRuta(L(c, "idRutaDia"));
+    var r = Ruta(d, c);
+    if (r == null) return SinRuta(c);
     if (string.IsNullOrWhiteSpace(Q(c, "idRutaDiaPunto")))
         return Ok(r.Necesidades ?? "Sin necesidades registradas.");
     var p = r.Paradas.FirstOrDefault(x => x.IdRutaDiaPunto == L(c, "idRutaDiaPunto"));

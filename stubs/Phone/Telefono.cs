@@ -187,7 +187,6 @@ namespace Phone
                 var app = createApp();
                 Application.Current = app;
                 app.SendStart();
-                phone.Refresh();
             }).Wait();
             // The first page may move the app on (a sign-in at start): wait until the page shown settles.
             phone.Run(() => { });
