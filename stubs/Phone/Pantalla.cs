@@ -96,6 +96,8 @@ namespace Phone
                 case "answer":
                     {
                         if (alert == null) return "no alert";
+                        // A phone offers only the alert's own buttons: any other text leaves it open.
+                        if (!Botones(alert).Contains(arg)) return "no button " + arg;
                         _phone.Alerts.RemoveAt(0);
                         if (alert is AlertArguments al) al.SetResult(arg == al.Accept);
                         else ((ActionSheetArguments)alert).SetResult(arg);
@@ -184,13 +186,18 @@ namespace Phone
                 foreach (var alert in _phone.Alerts.Take(1))
                 {
                     if (alert is AlertArguments a)
-                        sb.AppendLine($"[ALERT] {a.Title}: {a.Message} [{string.Join("] [", new[] { a.Accept, a.Cancel }.Where(x => x != null))}]");
+                        sb.AppendLine($"[ALERT] {a.Title}: {a.Message} [{string.Join("] [", Botones(a))}]");
                     else if (alert is ActionSheetArguments s)
-                        sb.AppendLine($"[SHEET] {s.Title}: [{string.Join("] [", (s.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { s.Destruction, s.Cancel }).Where(x => x != null))}]");
+                        sb.AppendLine($"[SHEET] {s.Title}: [{string.Join("] [", Botones(s))}]");
                 }
             }).Wait();
             return sb.ToString().TrimEnd();
         }
+
+        /// <summary>The buttons an alert or action sheet shows, in order.</summary>
+        static IEnumerable<string> Botones(object alert) =>
+            (alert is ActionSheetArguments s ? (s.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { s.Destruction, s.Cancel })
+                                             : new[] { ((AlertArguments)alert).Accept, ((AlertArguments)alert).Cancel }).Where(x => x != null);
 
         void Write(Element e, StringBuilder sb, string indent)
         {
@@ -228,6 +235,9 @@ namespace Phone
                     sb.AppendLine($"{indent}[map] {map.Pins.Count} pins, {map.Polylines.Count} lines" + (map.LastCameraUpdate is Xamarin.Forms.GoogleMaps.CameraUpdate c ? $", camera at ({c.Position.Latitude:0.######}, {c.Position.Longitude:0.######}) zoom {c.Zoom}" : ""));
                     foreach (var pin in map.Pins) sb.AppendLine($"{indent}  pin {pin.Label} ({pin.Position.Latitude:0.######}, {pin.Position.Longitude:0.######})");
                     foreach (var line in map.Polylines) sb.AppendLine($"{indent}  line of {line.Positions.Count} points");
+                    return;
+                case InTheHand.Forms.MediaElement media:
+                    sb.AppendLine($"{indent}[video] {media.Source?.OriginalString}");
                     return;
                 case ListView list:
                     WriteList(list, sb, indent);

@@ -95,7 +95,11 @@ namespace PridaRex.Tests
         protected string Hacer(params string[] comandos)
         {
             string pantalla = null;
-            foreach (var comando in comandos) pantalla = Pantalla.Execute(comando);
+            foreach (var comando in comandos)
+            {
+                pantalla = Pantalla.Execute(comando);
+                Assert.False(pantalla.StartsWith("! no button"), pantalla);
+            }
             return pantalla;
         }
 

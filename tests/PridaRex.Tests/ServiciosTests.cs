@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using InTheHand.Forms;
 using Plugin.Badge;
 using PridaRex.Entities;
 using PridaRex.Models;
@@ -62,8 +61,8 @@ namespace PridaRex.Tests
             pantalla = Hacer("row 2");
             Assert.IsType<NotificacionPage>(Mostrada);
             Assert.Contains("Mira el video de capacitación antes de tu próxima ruta.", pantalla);
-            Hacer("tap Ver video");
-            Assert.Equal("https://example.com/videos/capacitacion-seguridad.mp4", ((VideoPage)Mostrada).FindByName<MediaElement>("Media").Source.ToString());
+            Assert.Contains("[video] https://example.com/videos/capacitacion-seguridad.mp4", Hacer("tap Ver video"));
+            Assert.IsType<VideoPage>(Mostrada);
 
             pantalla = Hacer("back", "back", "row 1");
             Assert.Contains("Ya puedes consultar tus rutas del día", pantalla);
