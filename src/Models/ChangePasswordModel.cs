@@ -9,16 +9,13 @@ namespace PridaRex.Models
         private const string ApiControllerName = "ChangePasswordApi";
 
         /// <summary>
-        /// The new password goes in the query string and the posted body is the JSON for null.
+        /// The new password is posted as the JSON body, a string, and never goes in the URL.
         /// </summary>
         public async Task<RootObject<bool>> PostAsync(string password)
         {
             ModelBase<bool> model = new ModelBase<bool>(ApiControllerName);
 
-            Dictionary<string, object> parameters = new Dictionary<string, object>() {
-                    { "password", password }
-            };
-            return await model.PostAsync(null, parameters);
+            return await model.PostAsync(password);
         }
     }
 }

@@ -174,9 +174,9 @@ namespace PridaRex.ViewModel
                     {
                         IsLoading = true;
 
-                        ChangePasswordModel rest = new ChangePasswordModel();
+                        RecoverPasswordModel rest = new RecoverPasswordModel();
 
-                        var result = await rest.PostAsync(Password);
+                        var result = await rest.PostAsync(Login);
 
                         if (result.Error)
                         {

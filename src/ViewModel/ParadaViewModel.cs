@@ -78,9 +78,10 @@ namespace PridaRex.ViewModel
                     {
                         await Navigation.PushModalAsync(new CalificacionPage());
                         // Subscribes after the modal page has been pushed; the rating page closing
-                        // then pops the page.
+                        // then pops the page once and ends the subscription.
                         MessagingCenter.Subscribe<CalificacionPage>(this, "CloseCalificacion", (viewModel) =>
                         {
+                            MessagingCenter.Unsubscribe<CalificacionPage>(this, "CloseCalificacion");
                             Navigation.PopAsync();
                         });
                     }

@@ -109,7 +109,7 @@ namespace PridaRex.ViewModel
             using (MemoryStream ms = new MemoryStream())
             {
                 int cont = 0;
-                file.GetStream().CopyTo(ms);
+                using (Stream fileStream = file.GetStream()) fileStream.CopyTo(ms);
                 b = ms.ToArray();
                 // Tries up to ten times: if the first copy gave no bytes it copies again and waits
                 // one second, so the wait is at most about ten seconds.
@@ -117,18 +117,18 @@ namespace PridaRex.ViewModel
                 {
                     if (b.Count() == 0)
                     {
-                        file.GetStream().CopyTo(ms);
+                        using (Stream fileStream = file.GetStream()) fileStream.CopyTo(ms);
                         b = ms.ToArray();
                         await Task.Delay(1000);
                     }
                     cont++;
                 }
             }
+            file.Dispose();
             // The photo bytes go on User so that Guardar sends them.
             User.Foto = b;
-            Stream stream = new MemoryStream(b);
-            // The factory hands back the same stream every time it is called.
-            ImageSource source = ImageSource.FromStream(() => stream);
+            // The factory hands back a new stream over the photo's bytes every time it is called.
+            ImageSource source = ImageSource.FromStream(() => new MemoryStream(b));
             Image = source;
         }
 
@@ -161,22 +161,22 @@ namespace PridaRex.ViewModel
             using (MemoryStream ms = new MemoryStream())
             {
                 int cont = 0;
-                file.GetStream().CopyTo(ms);
+                using (Stream fileStream = file.GetStream()) fileStream.CopyTo(ms);
                 b = ms.ToArray();
                 while (cont < 10)
                 {
                     if (b.Count() == 0)
                     {
-                        file.GetStream().CopyTo(ms);
+                        using (Stream fileStream = file.GetStream()) fileStream.CopyTo(ms);
                         b = ms.ToArray();
                         await Task.Delay(1000);
                     }
                     cont++;
                 }
             }
+            file.Dispose();
             User.Foto = b;
-            Stream stream = new MemoryStream(b);
-            ImageSource source = ImageSource.FromStream(() => stream);
+            ImageSource source = ImageSource.FromStream(() => new MemoryStream(b));
             Image = source;
         }
 

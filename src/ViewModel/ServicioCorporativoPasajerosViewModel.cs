@@ -48,8 +48,8 @@ namespace PridaRex.ViewModel
         public async Task Guardar()
         {
             IsLoading = true;
-            // GetCurrentPosition returns null when location is unavailable or fails, and the
-            // initializer below reads position.Latitude.
+            // GetCurrentPosition returns null when location is unavailable or fails; the device
+            // position is then sent as 0.
             var position = await GetCurrentPosition();
 
             var model = new ServicioCorporativoPasajeros();
@@ -59,8 +59,8 @@ namespace PridaRex.ViewModel
                 Direccion = _direccion,
                 DireccionLatitud = (decimal)_direccionLatitud,
                 DireccionLongitud = (decimal)_direccionLongitud,
-                DispositivoLatitud = (decimal)position.Latitude,
-                DispositivoLongitud = (decimal)position.Longitude,
+                DispositivoLatitud = position == null ? 0 : (decimal)position.Latitude,
+                DispositivoLongitud = position == null ? 0 : (decimal)position.Longitude,
                 NumeroPasajeros = NumeroPasajeros,
             };
             var task = model.PostAsync(viaje);

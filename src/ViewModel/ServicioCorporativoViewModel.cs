@@ -80,13 +80,13 @@ namespace PridaRex.ViewModel
             {
                 page.RegistroCompletado += async (object sender, EventArgs e) =>
                 {
-                    IsLoading = true;
                     // The location is read before popping, while the page is still in hand; a null
-                    // location means nothing is sent.
+                    // location means nothing is sent and no loading is shown.
                     var ubicacion = page.Ubicacion;
                     await Navigation.PopAsync();
                     if (ubicacion != null)
                     {
+                        IsLoading = true;
                         var model = new ServicioCorporativoModel();
                         var task = model.PostAsync(Transporte.IdTransporte, Transporte.IdServicioCorporativo, ubicacion.Latitud, ubicacion.Longitud, ubicacion.Direccion);
                         

@@ -114,7 +114,7 @@ namespace PridaRex.ViewModel
             using (var memoryStream = new MemoryStream())
             {
                 int reintentos = 0;
-                file.GetStream().CopyTo(memoryStream);
+                using (Stream fileStream = file.GetStream()) fileStream.CopyTo(memoryStream);
                 imageAsBytes = memoryStream.ToArray();
                 // Re-reads the file up to 10 times, one second apart, while the copy is empty. The
                 // stream is copied into the same MemoryStream, so each read appends.
@@ -122,7 +122,7 @@ namespace PridaRex.ViewModel
                 {
                     if (imageAsBytes.Count() == 0)
                     {
-                        file.GetStream().CopyTo(memoryStream);
+                        using (Stream fileStream = file.GetStream()) fileStream.CopyTo(memoryStream);
                         imageAsBytes = memoryStream.ToArray();
                         await Task.Delay(1000);
                     }
@@ -130,14 +130,13 @@ namespace PridaRex.ViewModel
                 }
                 
             }
-            // An empty array can still be stored here after all retries, and the Foto null check
-            // in Registrarse does not catch it.
+            file.Dispose();
+            // An empty array can still be stored here after all retries; Registrarse rejects it as
+            // no photo.
             User.Foto = imageAsBytes;
             
-            // The stream is captured once by the lambda, so the source can be read a single time
-            // from position zero.
-            var stream = new MemoryStream(imageAsBytes);
-            ImageSource imgSource = ImageSource.FromStream(() => stream);
+            // Each read of the source gets a new stream over the photo's bytes, from position zero.
+            ImageSource imgSource = ImageSource.FromStream(() => new MemoryStream(imageAsBytes));
             Image = imgSource;
             CheckPicture = true;
         }
@@ -171,7 +170,7 @@ namespace PridaRex.ViewModel
             using (var memoryStream = new MemoryStream())
             {
                 int reintentos = 0;
-                file.GetStream().CopyTo(memoryStream);
+                using (Stream fileStream = file.GetStream()) fileStream.CopyTo(memoryStream);
                 imageAsBytes = memoryStream.ToArray();
                 // Same retry as in TakePicture: up to 10 tries with a one-second pause while no
                 // bytes were read.
@@ -179,7 +178,7 @@ namespace PridaRex.ViewModel
                 {
                     if (imageAsBytes.Count() == 0)
                     {
-                        file.GetStream().CopyTo(memoryStream);
+                        using (Stream fileStream = file.GetStream()) fileStream.CopyTo(memoryStream);
                         imageAsBytes = memoryStream.ToArray();
                         await Task.Delay(1000);
                     }
@@ -187,10 +186,10 @@ namespace PridaRex.ViewModel
                 }
 
             }
+            file.Dispose();
             User.Foto = imageAsBytes;
 
-            var stream = new MemoryStream(imageAsBytes);
-            ImageSource imgSource = ImageSource.FromStream(()=> stream);
+            ImageSource imgSource = ImageSource.FromStream(()=> new MemoryStream(imageAsBytes));
             Image = imgSource;
             CheckPicture = true;
         }
@@ -290,7 +289,7 @@ namespace PridaRex.ViewModel
                 }
                 return;
             }
-            if (User.Foto == null)
+            if (User.Foto == null || User.Foto.Length == 0)
             {                
                 if (CrossMultilingual.Current.CurrentCultureInfo.TwoLetterISOLanguageName != "es")
                 {

@@ -101,7 +101,7 @@ namespace PridaRex.ViewModel
             var result = await model.GetListAsync(IdRutaDia, IdRutaDiaPuntoActual);
 
             // The result is applied on the UI thread because the bound collections are changed
-            // here. On error IsLoading is left true.
+            // here.
             Device.BeginInvokeOnMainThread(async () =>
             {
 
@@ -150,8 +150,8 @@ namespace PridaRex.ViewModel
                     // After loading, both properties point to the same collection until the search
                     // text is next set.
                     ListaFiltrada = Pasajeros;
-                    IsLoading = false;
                 }
+                IsLoading = false;
             });
         }
         public static async Task<Plugin.Geolocator.Abstractions.Position> GetCurrentPosition()
@@ -203,9 +203,8 @@ namespace PridaRex.ViewModel
             IsLoading = true;
             var position = await GetCurrentPosition();
             var aGuardar = new List<Entities.PasajeroSubeBaja>();
-            // Only riders visible under the current filter are saved. A rider ticked and then
-            // hidden by the search is not recorded.
-            foreach (var estacion in ListaFiltrada)
+            // Every ticked rider is saved, also one hidden by the current search.
+            foreach (var estacion in Pasajeros)
             {
                 var pasajerosEstacion = estacion.Where(x => x.Selected);
                 aGuardar.AddRange(pasajerosEstacion.Select(x => new PasajeroSubeBaja()

@@ -104,9 +104,9 @@ namespace PridaRex.Views
 
         private void Search_Bar_TextChanged(object sender, TextChangedEventArgs e)
         {
-            // While text is present the list is hidden and the spinner shown until PlacesRetrieved
-            // answers; clearing the text shows the list again.
-            if (!string.IsNullOrEmpty(e.NewTextValue))
+            // While text long enough to search is present the list is hidden and the spinner shown
+            // until PlacesRetrieved answers; shorter or no text shows the list again.
+            if (!string.IsNullOrEmpty(e.NewTextValue) && e.NewTextValue.Length >= search_bar.MinimumSearchText)
             {
                 results_list.IsVisible = false;
 
@@ -137,8 +137,8 @@ namespace PridaRex.Views
             {
                 Ubicacion = new Ubicacion();
                 // Rejoins the two halves split in PlacesRetrieved, so the returned address keeps
-                // all its parts.
-                Ubicacion.Direccion = prediction.Description + ", " + prediction.Reference;
+                // all its parts; a one-part description has no Reference to add.
+                Ubicacion.Direccion = string.IsNullOrEmpty(prediction.Reference) ? prediction.Description : prediction.Description + ", " + prediction.Reference;
                 // A place without coordinates yields 0 for latitude and longitude rather than
                 // failing.
                 Ubicacion.Latitud = place.Latitude.GetValueOrDefault();

@@ -71,10 +71,9 @@ namespace PridaRex.Views
                 foreach (var parada in ruta.Paradas)
                 {
                     // Adding the stop's TimeSpan to DateTime.MinValue turns it into a time that
-                    // can be formatted. 13:05 becomes "01:05", because hh is the 12-hour clock
-                    // with no AM/PM.
+                    // can be formatted. 13:05 stays "13:05", because HH is the 24-hour clock.
                     var horaInicio = DateTime.MinValue.Add(parada.Hora);
-                    var hora = string.Format("{0:hh\\:mm}", horaInicio);
+                    var hora = string.Format("{0:HH\\:mm}", horaInicio);
                     // A null address becomes an empty string, so the pin's address is never null.
                     string Direccion = parada.Direccion == null ? "" : parada.Direccion;
                     var title = hora +" : "+ parada.Nombre;

@@ -44,7 +44,6 @@ namespace PridaRex.Views
         }
         protected async override void OnAppearing()
         {
-            await this.ValidaUbicacion();
             // Subscribed on each appearance and removed in OnDisappearing; without the
             // unsubscribe, a later appearance would register a second handler for the same
             // message.
@@ -58,6 +57,9 @@ namespace PridaRex.Views
             // Asks the app to begin sending "UbicacionChanged" updates; OnDisappearing sends
             // "StopLocation" to end them.
             MessagingCenter.Send((App)Xamarin.Forms.Application.Current, "StartLocation");
+            // Checked after subscribing, so leaving the page during this check (up to about 10
+            // seconds) leaves nothing subscribed or listening.
+            await this.ValidaUbicacion();
             base.OnAppearing();
         }
 

@@ -71,10 +71,10 @@ namespace PridaRex.Views
                 foreach (var parada in ruta.Paradas)
                 {
                     // Adding the stop's TimeSpan to DateTime.MinValue turns it into a DateTime so
-                    // it can be formatted; e.g. 07:05:00 gives "07:05". The hh specifier is
-                    // 12-hour, so 19:30 also shows as "07:30".
+                    // it can be formatted; e.g. 07:05:00 gives "07:05". The HH specifier is
+                    // 24-hour, so 19:30 shows as "19:30".
                     DateTime dt = DateTime.MinValue + parada.Hora;
-                    string hora = String.Format("{0:hh\\:mm}", dt);
+                    string hora = String.Format("{0:HH\\:mm}", dt);
                     string address = (parada.Direccion != null) ? parada.Direccion : "";
                     string label = hora + " : " + parada.Nombre;
                     Pin pin = new Pin()

@@ -186,13 +186,18 @@ app.MapPost("api/RecoverPasswordApi", (HttpContext c) => Publico(c, () =>
     datos.Conductores.Any(x => string.Equals(x.Correo, Q(c, "correo").Trim(), StringComparison.OrdinalIgnoreCase))
         ? Ok(true) : Err("No existe un conductor con ese correo.", "There is no driver with that e-mail.")));
 
-app.MapPost("api/ChangePasswordApi", (HttpContext c) => Api(c, d =>
+// The new password comes as the JSON body (a string), never in the URL.
+app.MapPost("api/ChangePasswordApi", async (HttpContext c) =>
 {
-    if (string.IsNullOrWhiteSpace(Q(c, "password")))
-        return Err("La contraseña no puede quedar vacía.", "The password cannot be empty.");
-    d.Password = Q(c, "password");
-    return Ok(true);
-}));
+    var password = await Cuerpo<string>(c);
+    return Api(c, d =>
+    {
+        if (string.IsNullOrWhiteSpace(password))
+            return Err("La contraseña no puede quedar vacía.", "The password cannot be empty.");
+        d.Password = password;
+        return Ok(true);
+    });
+});
 
 app.MapGet("api/ProfileApi", (HttpContext c) => Api(c, d =>
     Ok(new ProfileUser(d.Nombres, d.ApellidoPaterno, d.ApellidoMaterno, d.Correo, d.TelefonoMovil, d.FechaNacimiento, d.Direccion, d.Foto))));

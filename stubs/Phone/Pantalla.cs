@@ -229,7 +229,8 @@ namespace Phone
                 case RatingView r:
                     sb.AppendLine($"{indent}[rating] {r.Rating}/5");
                     return;
-                case ActivityIndicator _:
+                case ActivityIndicator a:
+                    if (a.IsRunning) sb.AppendLine($"{indent}[loading]");
                     return;
                 case GoogleMap map:
                     sb.AppendLine($"{indent}[map] {map.Pins.Count} pins, {map.Polylines.Count} lines" + (map.LastCameraUpdate is Xamarin.Forms.GoogleMaps.CameraUpdate c ? $", camera at ({c.Position.Latitude:0.######}, {c.Position.Longitude:0.######}) zoom {c.Zoom}" : ""));

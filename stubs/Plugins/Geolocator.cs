@@ -1,5 +1,6 @@
 // Stand-in for the Plugin.Geolocator package: the phone's GPS. Its position is the one last given with
-// CrossGeolocator.SetPosition (the phone stand-in's `gps LAT LON`); none given, GetPositionAsync answers null.
+// CrossGeolocator.SetPosition (the phone stand-in's `gps LAT LON`); none given (or after ClearPosition),
+// GetPositionAsync answers null.
 // PositionChanged fires for each new position while listening.
 using System;
 using System.Threading;
@@ -69,6 +70,9 @@ namespace Plugin.Geolocator
             IsListening = false;
             return Task.FromResult(true);
         }
+
+        /// <summary>Forgets the position given, as a phone that has had no fix yet.</summary>
+        public void ClearPosition() => _last = null;
 
         public void SetPosition(double latitude, double longitude)
         {

@@ -26,13 +26,16 @@ namespace Plugin.Media.Abstractions
         public PhotoSize PhotoSize { get; set; }
     }
 
-    public class MediaFile
+    public class MediaFile : System.IDisposable
     {
         public MediaFile(string path) { Path = path; }
 
         public string Path { get; }
 
         public Stream GetStream() => File.OpenRead(Path);
+
+        /// <summary>Holds nothing open: each GetStream opens the file anew and its caller closes it.</summary>
+        public void Dispose() { }
     }
 }
 

@@ -8,6 +8,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using Phone;
+using Plugin.Geolocator;
 using Plugin.Multilingual;
 using Plugin.Settings;
 using PridaRex.Entities;
@@ -25,6 +26,8 @@ namespace PridaRex.Tests
     {
         readonly Process _process;
         public string Url { get; }
+        /// <summary>The file the stand-in keeps its state in: what the server stored.</summary>
+        public string Estado { get; } = Path.Combine(Path.GetTempPath(), $"pridarex-api-{Guid.NewGuid():N}.json");
 
         public ApiStandIn()
         {
@@ -35,7 +38,7 @@ namespace PridaRex.Tests
             Url = $"http://127.0.0.1:{port}/";
             var dir = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "PridaRex.slnx"))) dir = Path.GetDirectoryName(dir);
-            _process = Process.Start("dotnet", $"\"{Path.Combine(dir, "stubs/Api/bin/Debug/net10.0/Api.dll")}\" --urls http://127.0.0.1:{port} --Logging:LogLevel:Default=Warning");
+            _process = Process.Start("dotnet", $"\"{Path.Combine(dir, "stubs/Api/bin/Debug/net10.0/Api.dll")}\" --urls http://127.0.0.1:{port} --state \"{Estado}\" --Logging:LogLevel:Default=Warning");
             using var http = new HttpClient();
             for (int i = 0; i < 200; i++)
             {
@@ -48,12 +51,13 @@ namespace PridaRex.Tests
         public void Dispose()
         {
             try { _process.Kill(); _process.WaitForExit(); } catch (InvalidOperationException) { }
+            File.Delete(Estado);
         }
     }
 
     /// <summary>
     /// Base of the tests: the app on the phone stand-in (started once), a fresh API stand-in for each
-    /// test, settings cleared and pointed at it, and the app back at its first page.
+    /// test, settings cleared and pointed at it, no GPS position yet, and the app back at its first page.
     /// </summary>
     public abstract class PruebaApp : IDisposable
     {
@@ -82,6 +86,7 @@ namespace PridaRex.Tests
                     if (alert is AlertArguments a) a.SetResult(false); else ((ActionSheetArguments)alert).SetResult(null);
                 Telefono.Alerts.Clear();
                 CrossSettings.Current.Clear();
+                CrossGeolocator.Current.ClearPosition();
                 Settings.ApiUri = Api.Url + "api/";
                 Settings.TokenUri = Api.Url + "Token";
                 Settings.PlacesUri = Api.Url + "maps/api/place/";

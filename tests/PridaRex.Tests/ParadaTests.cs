@@ -59,14 +59,21 @@ namespace PridaRex.Tests
             Assert.IsType<ValidarPasajerosPage>(Mostrada);
             Assert.Contains("-- Metro Indios Verdes --\n1. Ana López Ramírez | Sube | [switch] off\n2. Carlos Ruiz Díaz | Sube | [switch] off", pantalla);
 
+            // Ana ticked, then hidden by the search: she is saved too.
+            Hacer("toggle 1");
             pantalla = Hacer("type Busqueda carl");
             Assert.DoesNotContain("Ana López", pantalla);
             Assert.Contains("1. Carlos Ruiz Díaz | Sube | [switch] on", Hacer("toggle 1"));
             Hacer("tap Guardar");
             Assert.IsType<ParadaPage>(Mostrada);
-            var cola = Settings.GetPasajeroSubeBaja().Single();
-            Assert.Equal((5002, 1011, true), (cola.IdRutaCliente, cola.IdRutaDiaPunto, cola.Subio));
-            Assert.Equal((19.4953m, -99.1192m), (cola.Latitud, cola.Longitud));
+            var cola = Settings.GetPasajeroSubeBaja();
+            Assert.Equal(new[] { (5001L, 1011L, true), (5002L, 1011L, true) }, cola.Select(x => (x.IdRutaCliente, x.IdRutaDiaPunto, x.Subio)).OrderBy(x => x));
+            Assert.All(cola, x => Assert.Equal((19.4953m, -99.1192m), (x.Latitud, x.Longitud)));
+
+            // A list the API fails to give: the error shows and the page stops loading.
+            Api.Dispose();
+            Assert.Contains("[ALERT] Error: Connection refused", Hacer("tap FAUserPlus"));
+            Assert.DoesNotContain("[loading]", Hacer("answer Ok"));
         }
 
         [Fact]
@@ -106,6 +113,14 @@ namespace PridaRex.Tests
             Assert.False(CrossGeolocator.Current.IsListening);
             Hacer(Lejos);
             Assert.True(vm.IsVisibleIniciar);
+
+            // The page left while its first position check still waits (here on the no-GPS alert).
+            CrossGeolocator.Current.ClearPosition();
+            Assert.Contains("No se encontro el GPS.", Hacer("row 1"));
+            Telefono.Run(() => App.MainPage.Navigation.PopAsync());
+            Assert.IsType<RutasPage>(Mostrada);
+            while (Telefono.Alerts.Count > 0) Hacer("answer Ok");
+            Assert.False(CrossGeolocator.Current.IsListening);
         }
     }
 }

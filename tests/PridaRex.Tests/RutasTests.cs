@@ -51,6 +51,8 @@ namespace PridaRex.Tests
             Assert.Contains("INICIAR RUTA", Hacer("row 1"));
             Assert.IsType<DetalleRuta>(Mostrada);
             Hacer("back");
+            Assert.Contains("pin 18:45 : Metro Indios Verdes", Hacer("row 3"));
+            Hacer("back");
             Assert.Contains("Grupo Industrial Alfa", Hacer("row 2"));
             Assert.IsType<ServicioCorporativoPage>(Mostrada);
             Responder();
@@ -87,6 +89,8 @@ namespace PridaRex.Tests
             Assert.DoesNotContain("Iniciar viaje", Hacer("tap Mapa"));
             Assert.IsType<PrincipalPage>(Mostrada);
 
+            // Evening stops show their own hour.
+            Assert.Contains("pin 18:25 : Metro La Raza (19.4696, -99.1366)", Hacer("row 3"));
             var pantalla = Hacer("row 1");
             Assert.Contains("[map] 4 pins, 1 lines, camera at (19.4953, -99.1112) zoom 15", pantalla);
             Assert.Contains("pin 07:00 : Metro Indios Verdes (19.4953, -99.1192)", pantalla);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -153,6 +154,7 @@ namespace PridaRex.Tests
             Assert.Empty(Telefono.Alerts);
 
             Assert.Equal(new[] { 5003L, 5004, 5005 }, new CalificacionModel().GetAsync().Result.Result.Select(c => c.IdRutaCliente));
+            Assert.Contains("\"Comentarios\":\"Muy amable y puntual\"", File.ReadAllText(Api.Estado));
         }
 
         [Fact]
@@ -185,6 +187,10 @@ namespace PridaRex.Tests
             Assert.Equal(19.3617, transporte.DestinoLatitud);
             Assert.Equal(-99.2743, transporte.DestinoLongitud);
 
+            // Saved with no GPS position, then with one.
+            Assert.Contains("[ALERT] Correcto:", Hacer("tap FAUserPlus", "tap +", "tap Guardar"));
+            Hacer("answer OK");
+            Assert.IsType<ServicioCorporativoPage>(Mostrada);
             pantalla = Hacer("tap FAUserPlus", "tap +", "gps 19.4352 -99.1412", "tap Guardar");
             Assert.Contains("[ALERT] Correcto:", pantalla);
             Hacer("answer OK");

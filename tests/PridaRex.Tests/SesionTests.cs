@@ -74,19 +74,20 @@ namespace PridaRex.Tests
         }
 
         [Fact]
-        public void RestablecerDesdeElLoginCambiaLaContrasenaDelConductorQueYaEntro()
+        public void RestablecerDesdeElLoginPideLaRecuperacionDelCorreoEscrito()
         {
             IniciarSesion();
             VolverAlLogin();
-            var pantalla = Hacer("type Password Nueva2024", "tap Restablecer contraseña");
+            var pantalla = Hacer("type Login nadie@pridarex.mx", "type Password Nueva2024", "tap Restablecer contraseña");
             Assert.Contains("[ALERT] Info: Confirmación [Sí] [No]", pantalla);
-            pantalla = Hacer("answer Sí");
-            Assert.Contains("[ALERT] Info: Se enviaron instrucciones para recuperar su contraseña [OK]", pantalla);
+            // No driver has that e-mail.
+            Assert.Contains("[ALERT] Error: Error al guardar la información.", Hacer("answer Sí"));
 
+            pantalla = Hacer("answer OK", $"type Login {Conductor1}", "tap Restablecer contraseña", "answer Sí");
+            Assert.Contains("[ALERT] Info: Se enviaron instrucciones para recuperar su contraseña [OK]", pantalla);
             Hacer("answer OK");
-            Assert.True(new LoginModel().AutenticarUsuarioAsync(Conductor1, Password1).Result.Error);
-            IniciarSesion(password: "Nueva2024");
-            Assert.IsType<RutasPage>(Mostrada);
+            // What the password field holds is not sent: the password stays as it was.
+            Assert.False(new LoginModel().AutenticarUsuarioAsync(Conductor1, Password1).Result.Error);
         }
 
         [Fact]
