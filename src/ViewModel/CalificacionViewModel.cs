@@ -92,7 +92,9 @@ namespace PridaRex.ViewModel
             if (result.Error)
             {
                 await App.Current.MainPage.DisplayAlert("Error", result.ErrorDescription, "Ok");
-                CalificacionesPendientes.Add(calificacionPendiente);
+                // The row stays in the list while unsaved: it is added back only if it is gone.
+                if (!CalificacionesPendientes.Contains(calificacionPendiente))
+                    CalificacionesPendientes.Add(calificacionPendiente);
             }
             else
             {

@@ -166,6 +166,8 @@ namespace PridaRex.Tests
             Assert.Contains("[ALERT] Error: La calificación debe ser de 1 a 5.", pantalla);
             pantalla = Hacer("answer Ok");
             Assert.Equal(5, new CalificacionModel().GetAsync().Result.Result.Count);
+            // The row not saved stays once in the list.
+            Assert.Single(pantalla.Split('\n'), l => l.Contains("Ana López"));
         }
 
         [Fact]
