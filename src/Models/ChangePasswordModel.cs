@@ -1,5 +1,4 @@
 using PridaRex.Entities;
-using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace PridaRex.Models

@@ -108,6 +108,14 @@ namespace PridaRex.Tests
             return pantalla;
         }
 
+        /// <summary>Answers every alert open (the phone starts with no GPS position: one alert per check).</summary>
+        protected string Responder()
+        {
+            var pantalla = Hacer("screen");
+            while (Telefono.Alerts.Count > 0) pantalla = Hacer("answer Ok");
+            return pantalla;
+        }
+
         /// <summary>Starts the app again over the same settings file, as the phone does once the app was closed.</summary>
         protected string Reiniciar()
         {

@@ -119,7 +119,7 @@ namespace PridaRex.Tests
             Assert.Contains("No se encontro el GPS.", Hacer("row 1"));
             Telefono.Run(() => App.MainPage.Navigation.PopAsync());
             Assert.IsType<RutasPage>(Mostrada);
-            while (Telefono.Alerts.Count > 0) Hacer("answer Ok");
+            Responder();
             Assert.False(CrossGeolocator.Current.IsListening);
         }
     }

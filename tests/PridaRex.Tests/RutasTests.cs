@@ -16,14 +16,6 @@ namespace PridaRex.Tests
     {
         static string Dia(int dias) => DateTime.Today.AddDays(dias).ToString("dddd d 'de' MMMM", new CultureInfo("es-MX"));
 
-        /// <summary>Answers every alert open (the phone starts with no GPS position: one alert per check).</summary>
-        protected string Responder()
-        {
-            var pantalla = Hacer("screen");
-            while (Telefono.Alerts.Count > 0) pantalla = Hacer("answer Ok");
-            return pantalla;
-        }
-
         /// <summary>Starts a route day through the app's own model, as another run of the app would.</summary>
         protected void Iniciar(long idRutaDia) => Assert.False(new RutaModel().PutAsync(idRutaDia, 215).Result.Error);
 
