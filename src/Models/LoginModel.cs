@@ -67,14 +67,14 @@ namespace PridaRex.Models
             }
             catch (Exception ex)
             {
-                ResourceManager rm_ = new ResourceManager("PridaRex.Resources.AppResources", typeof(TranslateExtension).GetTypeInfo().Assembly);
-                CultureInfo cultureInfo_ = Plugin.Multilingual.CrossMultilingual.Current.CurrentCultureInfo;
+                ResourceManager resourceManager = new ResourceManager("PridaRex.Resources.AppResources", typeof(TranslateExtension).GetTypeInfo().Assembly);
+                CultureInfo cultureInfo = Plugin.Multilingual.CrossMultilingual.Current.CurrentCultureInfo;
                 res.Error = true;
                 // Connection and DNS failures are detected by matching text in the full exception
                 // string, which includes inner exceptions, and are shown as a localized message;
                 // everything else shows the raw exception message.
                 res.ErrorDescription = ex.ToString().Contains("ConnectFailure") || ex.ToString().Contains("NameResolutionFailure") ?
-                    rm_.GetString("ConnectFailure", cultureInfo_) : ex.Message;
+                    resourceManager.GetString("ConnectFailure", cultureInfo) : ex.Message;
             }
 
             return res;
@@ -93,7 +93,7 @@ namespace PridaRex.Models
 
             try
             {
-                string uri = $"{Settings.ApiUri}{"LogOutApi"}?deviceId={Settings.DeviceId}";
+                string uri = $"{Settings.ApiUri}LogOutApi?deviceId={Settings.DeviceId}";
                 HttpResponseMessage response = await client.PostAsync(uri, null);
                 if (response.IsSuccessStatusCode)
                 {

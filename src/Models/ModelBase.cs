@@ -218,7 +218,6 @@ namespace PridaRex.Models
                     RootObject<T> result = JsonConvert.DeserializeObject<RootObject<T>>(body);
                     if (result != null)
                     {
-                        res = result;
                         return result;
                     }
                 }

@@ -35,7 +35,7 @@ namespace PridaRex.Models
                         // Polls every 500 ms until the pending list is unlocked.
                         while (true)
                         {
-                            if (Settings.PasajeroSubeBajaPendienteBlock == false)
+                            if (!Settings.PasajeroSubeBajaPendienteBlock)
                             {
                                 lista = Settings.GetPasajeroSubeBaja();
                                 break;
@@ -51,7 +51,7 @@ namespace PridaRex.Models
                             {
                                 while (true)
                                 {
-                                    if (Settings.PasajeroSubeBajaPendienteBlock == false)
+                                    if (!Settings.PasajeroSubeBajaPendienteBlock)
                                     {
                                         // Only entries whose IdRutaCliente the server returned are
                                         // removed; the rest stay for the next run.

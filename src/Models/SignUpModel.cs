@@ -28,7 +28,7 @@ namespace PridaRex.Models
 
             try
             {
-                var uri = $"{Entities.Settings.ApiUri}{"SignUpConductorApi"}";
+                var uri = $"{Entities.Settings.ApiUri}SignUpConductorApi";
 
                 var content = new StringContent(json, Encoding.UTF8, "application/json");
                 var response = await client.PostAsync(uri, content);
