@@ -76,8 +76,8 @@ namespace PridaRex.ViewModel
                 if (result.Error)
                     await App.Current.MainPage.DisplayAlert("Error", result.ErrorDescription, "Ok");
                 else
-                    foreach (var rutaCliente in result.Result)
-                        CalificacionesPendientes.Add(rutaCliente);
+                    foreach (var calificacionPendiente in result.Result)
+                        CalificacionesPendientes.Add(calificacionPendiente);
 
                 IsLoading = false;
             });

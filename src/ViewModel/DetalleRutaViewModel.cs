@@ -1,6 +1,7 @@
 using GalaSoft.MvvmLight.Command;
 using PridaRex.Entities;
 using PridaRex.Models;
+using PridaRex.Util;
 using PridaRex.Views;
 using System;
 using Xamarin.Forms;
@@ -34,7 +35,6 @@ namespace PridaRex.ViewModel
 
         public DetalleRutaViewModel(INavigation navigation, RutaDiaCard ruta) : base(navigation)
         {
-            Navigation = navigation;
             Ruta = ruta;
 
             if (PuedeIniciarRuta())
@@ -57,7 +57,7 @@ namespace PridaRex.ViewModel
 
                 var idRutaDia = Ruta.IdRutaDia;
 
-                var result = await model.PutAsync(idRutaDia, 215);
+                var result = await model.PutAsync(idRutaDia, (int)RutaDiaProgreso.Iniciada);
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
@@ -68,7 +68,7 @@ namespace PridaRex.ViewModel
                     else
                     {
                         Settings.IdRutaDia = idRutaDia;
-                        Settings.EstatusRuta = 215; //INICIADA
+                        Settings.EstatusRuta = (int)RutaDiaProgreso.Iniciada;
                         Settings.RutaDiaFecha = Ruta.Fecha.Date.ToString("dd/MM/yyyy");
                         RaisePropertyChanged("AbrirParada");
                     }

@@ -25,8 +25,6 @@ namespace PridaRex.ViewModel
             }
         }
 
-        long IdNotificacion;
-
         public NotificacionViewModel(long idNotificacion)
         {
             // Starts with an empty object so bindings have something to read until the request

@@ -22,17 +22,17 @@ namespace PridaRex.ViewModel
     {
         private int _pagina;
         private ObservableCollection<Notificaciones> _notificaciones;
-        private bool _notificacion;
-        public bool Notificacion
+        private bool _sinNotificaciones;
+        public bool SinNotificaciones
         {
             get
             {
-                return _notificacion;
+                return _sinNotificaciones;
             }
             set
             {
-                _notificacion = value;
-                RaisePropertyChanged("Notificacion");
+                _sinNotificaciones = value;
+                RaisePropertyChanged("SinNotificaciones");
             }
         }
 
@@ -86,11 +86,11 @@ namespace PridaRex.ViewModel
                 IsLoading = true;
                 NotificacionesModel model = new NotificacionesModel();
                 RootObject<List<Notificaciones>> result = await model.GetListAsync(Pagina, 10);
-                // An empty page sets Notificacion to true, which the view can use to show an empty
-                // state; Pagina stays where it is.
+                // An empty page sets SinNotificaciones to true, which the view can use to show an
+                // empty state; Pagina stays where it is.
                 if (result.Result?.Count == 0)
                 {
-                    Notificacion = true;
+                    SinNotificaciones = true;
                     IsLoading = false;
                 }
                 else
@@ -117,7 +117,7 @@ namespace PridaRex.ViewModel
                             // next call.
                             Pagina++;
                         }
-                        Notificacion = false;
+                        SinNotificaciones = false;
                         IsLoading = false;
                     });
                 }

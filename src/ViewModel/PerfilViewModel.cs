@@ -105,20 +105,20 @@ namespace PridaRex.ViewModel
             if (file == null)
                 return;
 
-            byte[] b;
+            byte[] imageAsBytes;
             using (MemoryStream ms = new MemoryStream())
             {
                 int cont = 0;
                 using (Stream fileStream = file.GetStream()) fileStream.CopyTo(ms);
-                b = ms.ToArray();
+                imageAsBytes = ms.ToArray();
                 // Tries up to ten times: if the first copy gave no bytes it copies again and waits
                 // one second, so the wait is at most about ten seconds.
                 while (cont < 10)
                 {
-                    if (b.Count() == 0)
+                    if (imageAsBytes.Count() == 0)
                     {
                         using (Stream fileStream = file.GetStream()) fileStream.CopyTo(ms);
-                        b = ms.ToArray();
+                        imageAsBytes = ms.ToArray();
                         await Task.Delay(1000);
                     }
                     cont++;
@@ -126,10 +126,9 @@ namespace PridaRex.ViewModel
             }
             file.Dispose();
             // The photo bytes go on User so that Guardar sends them.
-            User.Foto = b;
+            User.Foto = imageAsBytes;
             // The factory hands back a new stream over the photo's bytes every time it is called.
-            ImageSource source = ImageSource.FromStream(() => new MemoryStream(b));
-            Image = source;
+            Image = ImageSource.FromStream(() => new MemoryStream(imageAsBytes));
         }
 
         /// <summary>
@@ -157,27 +156,26 @@ namespace PridaRex.ViewModel
             if (file == null)
                 return;
 
-            byte[] b;
+            byte[] imageAsBytes;
             using (MemoryStream ms = new MemoryStream())
             {
                 int cont = 0;
                 using (Stream fileStream = file.GetStream()) fileStream.CopyTo(ms);
-                b = ms.ToArray();
+                imageAsBytes = ms.ToArray();
                 while (cont < 10)
                 {
-                    if (b.Count() == 0)
+                    if (imageAsBytes.Count() == 0)
                     {
                         using (Stream fileStream = file.GetStream()) fileStream.CopyTo(ms);
-                        b = ms.ToArray();
+                        imageAsBytes = ms.ToArray();
                         await Task.Delay(1000);
                     }
                     cont++;
                 }
             }
             file.Dispose();
-            User.Foto = b;
-            ImageSource source = ImageSource.FromStream(() => new MemoryStream(b));
-            Image = source;
+            User.Foto = imageAsBytes;
+            Image = ImageSource.FromStream(() => new MemoryStream(imageAsBytes));
         }
 
         public RelayCommand GuardarCommand

@@ -56,8 +56,7 @@ namespace PridaRex.ViewModel
             // and stays empty if the request fails.
             Rutas = new ObservableCollection<RutaDiaCardGroup>();
             var model = new RutaBusquedaModel();
-            var task = model.PostAsync();
-            var result = await task;
+            var result = await model.PostAsync();
             Device.BeginInvokeOnMainThread(async () =>
             {
                 if (result.Error)
@@ -69,7 +68,7 @@ namespace PridaRex.ViewModel
                     // Groups by the display string, not the date, so routes whose FechaString
                     // matches share a card even at different times; each group is ordered by its
                     // latest Fecha.
-                    var agrupada = result.Result.ToList().GroupBy(x => x.FechaString).Select(x => new { Header = x.Key, Fecha = x.Max(y => y.Fecha) }).OrderBy(x => x.Fecha).ToList();
+                    var agrupada = result.Result.GroupBy(x => x.FechaString).Select(x => new { Header = x.Key, Fecha = x.Max(y => y.Fecha) }).OrderBy(x => x.Fecha).ToList();
                     foreach (var grupo in agrupada)
                     {                   
                         // Within a day, routes are ordered by their own Fecha; result.Result is

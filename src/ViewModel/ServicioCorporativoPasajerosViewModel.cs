@@ -63,8 +63,7 @@ namespace PridaRex.ViewModel
                 DispositivoLongitud = position == null ? 0 : (decimal)position.Longitude,
                 NumeroPasajeros = NumeroPasajeros,
             };
-            var task = model.PostAsync(viaje);
-            var result = await task;
+            var result = await model.PostAsync(viaje);
             Device.BeginInvokeOnMainThread(async () =>
             {
                 if (result.Error)
@@ -119,7 +118,7 @@ namespace PridaRex.ViewModel
             catch (Exception ex)
             {
                 // Exceptions are logged and swallowed; the caller only sees a null result.
-                Debug.WriteLine("Unable to get location: " + ex?.ToString());
+                Debug.WriteLine("Unable to get location: " + ex);
             }
 
             if (position == null)

@@ -47,8 +47,7 @@ namespace PridaRex.ViewModel
             Transporte = new TransporteServicio();
             
             var model = new ServicioCorporativoTransporteModel();
-            var task = model.GetTransporteAsync(idServicioCorporativoTransporte);
-            var result = await task;
+            var result = await model.GetTransporteAsync(idServicioCorporativoTransporte);
             Device.BeginInvokeOnMainThread(async () =>
             {
                 if (result.Error)
@@ -88,9 +87,7 @@ namespace PridaRex.ViewModel
                     {
                         IsLoading = true;
                         var model = new ServicioCorporativoModel();
-                        var task = model.PostAsync(Transporte.IdTransporte, Transporte.IdServicioCorporativo, ubicacion.Latitud, ubicacion.Longitud, ubicacion.Direccion);
-                        
-                        var result = await task;
+                        var result = await model.PostAsync(Transporte.IdTransporte, Transporte.IdServicioCorporativo, ubicacion.Latitud, ubicacion.Longitud, ubicacion.Direccion);
                         Device.BeginInvokeOnMainThread(async () =>
                         {
                             if (result.Error)

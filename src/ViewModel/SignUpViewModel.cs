@@ -136,8 +136,7 @@ namespace PridaRex.ViewModel
             User.Foto = imageAsBytes;
             
             // Each read of the source gets a new stream over the photo's bytes, from position zero.
-            ImageSource imgSource = ImageSource.FromStream(() => new MemoryStream(imageAsBytes));
-            Image = imgSource;
+            Image = ImageSource.FromStream(() => new MemoryStream(imageAsBytes));
             CheckPicture = true;
         }
 
@@ -189,8 +188,7 @@ namespace PridaRex.ViewModel
             file.Dispose();
             User.Foto = imageAsBytes;
 
-            ImageSource imgSource = ImageSource.FromStream(()=> new MemoryStream(imageAsBytes));
-            Image = imgSource;
+            Image = ImageSource.FromStream(()=> new MemoryStream(imageAsBytes));
             CheckPicture = true;
         }
 

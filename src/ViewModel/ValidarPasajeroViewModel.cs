@@ -118,7 +118,7 @@ namespace PridaRex.ViewModel
                     if (pasajerosOrdenados.Any())
                     {
                         var idEstacion = pasajerosOrdenados.First().IdRutaDiaPunto;
-                        var estacion = pasajerosOrdenados.First().NombreEstacion;
+                        var nombreEstacion = pasajerosOrdenados.First().NombreEstacion;
                         var listaPasajeros = new List<Pasajero>();
 
 
@@ -129,10 +129,10 @@ namespace PridaRex.ViewModel
                             {
                                 var pasajerosEstacion = new PasajerosEstacionGroup(listaPasajeros);
                                 pasajerosEstacion.IdRutaDiaPunto = idEstacion;
-                                pasajerosEstacion.NombreEstacion = estacion;
+                                pasajerosEstacion.NombreEstacion = nombreEstacion;
                                 Pasajeros.Add(pasajerosEstacion);
                                 idEstacion = pasajeroOrdenado.IdRutaDiaPunto;
-                                estacion = pasajeroOrdenado.NombreEstacion;
+                                nombreEstacion = pasajeroOrdenado.NombreEstacion;
                                 listaPasajeros = new List<Pasajero>();
                             }
 
@@ -143,7 +143,7 @@ namespace PridaRex.ViewModel
                         // riders must be added here.
                         var pasajerosEstacionFinal = new PasajerosEstacionGroup(listaPasajeros);
                         pasajerosEstacionFinal.IdRutaDiaPunto = idEstacion;
-                        pasajerosEstacionFinal.NombreEstacion = estacion;
+                        pasajerosEstacionFinal.NombreEstacion = nombreEstacion;
                         Pasajeros.Add(pasajerosEstacionFinal);
                     }
 
