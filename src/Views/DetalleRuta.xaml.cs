@@ -78,8 +78,6 @@ namespace PridaRex.Views
                     string Direccion = parada.Direccion == null ? "" : parada.Direccion;
                     var title = hora +" : "+ parada.Nombre;
 
-                    BindingPinEstacionView bindingPinEstacionView = new BindingPinEstacionView();
-
                     var pin = new Pin
                     {
                         Type = PinType.Place,
@@ -88,7 +86,7 @@ namespace PridaRex.Views
                         Position = new Position(parada.Latitud, parada.Longitud),
                         IsDraggable = false,
                         Flat = true,
-                        Icon = BitmapDescriptorFactory.FromView(bindingPinEstacionView)
+                        Icon = BitmapDescriptorFactory.FromView(new BindingPinEstacionView())
                     };
 
                     map.Pins.Add(pin);

@@ -158,8 +158,6 @@ namespace PridaRex.Views
             {
             }
 
-            if (position == null) return null;
-
             return position;
         }
 

@@ -101,9 +101,9 @@ namespace PridaRex.Views
                     polyline.StrokeWidth = 6;
                     polyline.IsClickable = false;
                     polyline.Tag = "POLYLINE";
-                    foreach (var x in path)
+                    foreach (var point in path)
                     {
-                        polyline.Positions.Add(new Position(x.Latitude, x.Longitude));
+                        polyline.Positions.Add(new Position(point.Latitude, point.Longitude));
                     }
                     map.Polylines.Add(polyline);
                 }

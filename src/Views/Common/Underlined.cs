@@ -6,11 +6,11 @@ namespace PridaRex.Views.Common
     {
         public bool IsUnderlined
         {
-            get => (bool)GetValue(IsUnderlineProperty);
-            set { SetValue(IsUnderlineProperty, value); }
+            get => (bool)GetValue(IsUnderlinedProperty);
+            set { SetValue(IsUnderlinedProperty, value); }
         }
 
-        public static readonly BindableProperty IsUnderlineProperty =
+        public static readonly BindableProperty IsUnderlinedProperty =
             BindableProperty.Create(nameof(IsUnderlined), typeof(bool), typeof(Underlined), false);
     }
 }
