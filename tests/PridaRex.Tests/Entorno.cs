@@ -12,6 +12,8 @@ using Plugin.Geolocator;
 using Plugin.Multilingual;
 using Plugin.Settings;
 using PridaRex.Entities;
+using PridaRex.Models;
+using PridaRex.Util;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
@@ -107,6 +109,9 @@ namespace PridaRex.Tests
             }
             return pantalla;
         }
+
+        /// <summary>Starts a route day through the app's own model, as another run of the app would.</summary>
+        protected void Iniciar(long idRutaDia) => Assert.False(new RutaModel().PutAsync(idRutaDia, (int)RutaDiaProgreso.Iniciada).Result.Error);
 
         /// <summary>Answers every alert open (the phone starts with no GPS position: one alert per check).</summary>
         protected string Responder()

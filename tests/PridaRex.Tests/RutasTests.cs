@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using PridaRex.Entities;
-using PridaRex.Models;
 using PridaRex.ViewModel;
 using PridaRex.Views;
 using Xamarin.Forms;
@@ -15,9 +14,6 @@ namespace PridaRex.Tests
     public class RutasTests : PruebaApp
     {
         static string Dia(int dias) => DateTime.Today.AddDays(dias).ToString("dddd d 'de' MMMM", new CultureInfo("es-MX"));
-
-        /// <summary>Starts a route day through the app's own model, as another run of the app would.</summary>
-        protected void Iniciar(long idRutaDia) => Assert.False(new RutaModel().PutAsync(idRutaDia, 215).Result.Error);
 
         static string[] Lista(string pantalla) =>
             pantalla.Split('\n').Select(x => x.Trim()).Where(x => x.StartsWith("-- ") || (x.Length > 1 && char.IsDigit(x[0]) && x.Contains(". "))).ToArray();

@@ -31,7 +31,7 @@ namespace PridaRex.Tests
         void TerminarRutaYCalificar()
         {
             IniciarSesion();
-            Assert.False(new RutaModel().PutAsync(101, 215).Result.Error);
+            Iniciar(101);
             using (var http = new HttpClient())
             {
                 http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Settings.Token);
